@@ -37,7 +37,6 @@ namespace UnityEngine {
     public sealed class GameObject : Object {
         private readonly List<Component> components = new List<Component>();
         internal IEnumerable<Component> Components => components;
-        public string name { get; set; }
         public bool activeSelf { get; private set; } = true;
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public Transform transform { get; }
@@ -45,7 +44,6 @@ namespace UnityEngine {
         /// A Transform type in the list (such as RectTransform) takes the place of the plain one.
         /// </summary>
         public GameObject(string name, params Type[] components) {
-            this.name = name;
             Type transformType = components.FirstOrDefault(typeof(Transform).IsAssignableFrom) ?? typeof(Transform);
             transform = (Transform)Attach(transformType);
             foreach (Type type in components) if (type != transformType) Attach(type);

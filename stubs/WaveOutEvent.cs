@@ -16,7 +16,6 @@ namespace NAudio.Wave {
             provider = waveProvider; OutputWaveFormat = waveProvider.WaveFormat;
         }
         public void Play() {
-            if (thread != null) return;
             writer = new WaveFileWriter(Environment.GetEnvironmentVariable("WAVEOUT_FILE") ?? "waveout.wav", OutputWaveFormat);
             thread = new Thread(Run) { IsBackground = true, Name = "WaveOutEvent" }; thread.Start();
         }
@@ -31,7 +30,7 @@ namespace NAudio.Wave {
         private void Run() {
             Exception error = null;
             try {
-                byte[] buffer = new byte[OutputWaveFormat.ConvertLatencyToByteSize(Math.Max(1, DesiredLatency / Math.Max(1, NumberOfBuffers)))];
+                byte[] buffer = new byte[OutputWaveFormat.ConvertLatencyToByteSize(DesiredLatency / NumberOfBuffers)];
                 Stopwatch clock = Stopwatch.StartNew();
                 while (!stopping) {
                     int n = provider.Read(buffer, 0, buffer.Length);
